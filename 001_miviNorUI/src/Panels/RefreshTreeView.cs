@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+using miviNor.UI.Common;
+using miviNor.UI.Utilities;
+using miviNor.QQCore.Misc;
+using miviNor.QQCore.Bean;
+
+namespace miviNor.UI.Panels{
+	/// <summary>
+	/// Matches ContactsPanel.RefreshAll, which GuiAdapter passes to Invoke with the cache.
+	/// </summary>
+	public delegate void RefreshAll(QQCache cache);
+
+}

@@ -1,0 +1,18 @@
+using System.Windows.Forms;
+using normalM=miviNor.UI.Beans.NormalIMStruct;
+using clusterM=miviNor.UI.Beans.ClusterIMStruct;
+using miviNor.UI.Common;
+using miviNor.UI.Forms;
+using miviNor.UI.Utilities;
+using miviNor.QQCore.Encoding;
+using miviNor.QQCore.Misc;
+using miviNor.QQCore.Bean;
+
+namespace miviNor.UI.Panels
+{
+	/// <summary>
+	/// Signatures for showing a received one-to-one or cluster message on a given chat form.
+	/// </summary>
+	public delegate void ShowNormalIM(ChatingForm form,ReceiveIMHeader header,NormalIMHeader normalHeader,NormalIM normalIM);
+	public delegate void ShowClusterIM(ChatingForm form,ReceiveIMHeader header, ClusterIM clusterIM);
+}
