@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using miviNor.UI.Forms;
-using miviNor.UI.Common;
 using miviNor.UI.Panels;
 using miviNor.UI.Beans;
 using miviNor.QQCore.Bean;

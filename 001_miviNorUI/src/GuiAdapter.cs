@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using normalM=miviNor.UI.Beans.NormalIMStruct;
 using clusterM=miviNor.UI.Beans.ClusterIMStruct;
-using miviNor.UI.Common;
 using miviNor.UI.Forms;
 using miviNor.UI.Panels;
 using miviNor.QQCore.Misc;
@@ -76,15 +75,16 @@ namespace miviNor.UI
 
 		public override void IMReceive_Normal0(ReceiveIMHeader header, NormalIMHeader normalHeader, NormalIM normalIM)
 		{
-			// The first message from a sender creates that sender's window; later ones reuse it.
-			NormalIMForm form=collection.GetContactForm(header.Sender);
+			// The first message from a sender creates that sender's window; later ones reuse it. The
+			// window and its timer must belong to the panel's thread, so it is got there.
+			NormalIMForm form=(NormalIMForm)panel.Invoke(new System.Func<Uin,NormalIMForm>(collection.GetContactForm),header.Sender);
 			form.Enqueue(new normalM(header,normalHeader,normalIM));
 		}
 
 		
 		public override void IMReceive_ClusterIM0(ReceiveIMHeader header, ClusterIM clusterIM)
 		{
-			miviNor.UI.Forms.ClusterIMForm form=collection.GetClusterForm(clusterIM.ExternalId);
+			miviNor.UI.Forms.ClusterIMForm form=(ClusterIMForm)panel.Invoke(new System.Func<ClusterId,ClusterIMForm>(collection.GetClusterForm),clusterIM.ExternalId);
 			form.Enqueue(new clusterM(header,clusterIM));
 
 		}

@@ -39,5 +39,19 @@ namespace miviNor.QQCore.Network
 		{
 			selector.BaseSend(buffer);
 		}
+
+		/// <summary>
+		/// Raise the selector's own connect and error events, which the selector otherwise passes
+		/// to the proxy while it is not ready.
+		/// </summary>
+		protected internal void NotifyConnect(ProxySelector selector)
+		{
+			selector.BaseNotifyConnect();
+		}
+
+		protected internal void NotifyError(ProxySelector selector)
+		{
+			selector.BaseNotifyError();
+		}
 	}
 }

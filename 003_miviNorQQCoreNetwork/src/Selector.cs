@@ -35,6 +35,23 @@ namespace miviNor.QQCore.Network
 
 		protected volatile bool disposed = false;
 
+		protected volatile bool receiving = false;
+
+		protected volatile bool connected = false;
+
+		private System.Exception lastError;
+
+		/// <summary>
+		/// What made the last connect or receive fail, for the error handler.
+		/// </summary>
+		public System.Exception LastError
+		{
+			get
+			{
+				return lastError;
+			}
+		}
+
 		/// <summary>
 		/// Receive target. When it fills up, it is queued in buffers and replaced by a fresh one of
 		/// bufferSize.
@@ -195,17 +212,18 @@ namespace miviNor.QQCore.Network
 
 		/// <summary>
 		/// Checks read, then write, then error readiness, each for up to 200 microseconds. It loops
-		/// until Dispose(true).
+		/// until Dispose(true), then closes the socket.
 		/// </summary>
 		public void Run()
 		{
 			started = true;
 			while (!disposed)
 			{
-				// A receive is begun each time data is ready, even while an earlier receive may
-				// still be pending.
-				if (socket.Poll(200, SelectMode.SelectRead))
+				// A receive is begun when the socket is connected, data is ready and no earlier
+				// receive is still pending.
+				if (!receiving && connected && socket.Poll(200, SelectMode.SelectRead))
 				{
+					receiving = true;
 					socket.BeginReceive(buffer.Buffer, buffer.Offset, buffer.Size, SocketFlags.None, receiveHandler, null);
 				}
 				else if (socket.Poll(200, SelectMode.SelectWrite))
@@ -217,11 +235,22 @@ namespace miviNor.QQCore.Network
 					NotifyError();
 				}
 			}
+			socket.Close();
 		}
 
 		protected virtual void FinishConnect(System.IAsyncResult result)
 		{
-			socket.EndConnect(result);
+			try
+			{
+				socket.EndConnect(result);
+			}
+			catch (System.Exception e)
+			{
+				lastError = e;
+				NotifyError();
+				return;
+			}
+			connected = true;
 			NotifyConnect();
 		}
 
@@ -232,18 +261,67 @@ namespace miviNor.QQCore.Network
 		protected virtual void FinishReceive(System.IAsyncResult result)
 		{
 			ByteBuffer byteBuffer = buffer;
-			byteBuffer.Offset += socket.EndReceive(result);
+			try
+			{
+				byteBuffer.Offset += socket.EndReceive(result);
+			}
+			catch (SocketException e) when (e.SocketErrorCode == System.Net.Sockets.SocketError.WouldBlock)
+			{
+				// The non-blocking socket had nothing after all: the next ready poll tries again.
+				receiving = false;
+				return;
+			}
+			catch (System.Exception e)
+			{
+				// A receive still pending when the socket closes ends here too.
+				lastError = e;
+				if (!disposed)
+				{
+					NotifyError();
+				}
+				return;
+			}
 			if (!buffer.HasRemaining)
 			{
 				buffers.Enqueue(buffer);
 				buffer = ByteBuffer.Allocate(bufferSize);
 			}
 			NotifyReceive();
+			receiving = false;
+		}
+
+		/// <summary>
+		/// Hands over what was received since the last call, the queued full buffers first, ready
+		/// for reading, and empties the receive buffer. Call it from the receive handler.
+		/// </summary>
+		public ByteBuffer Receive()
+		{
+			ByteBuffer received = ByteBuffer.Allocate(buffers.Count * bufferSize + buffer.Offset);
+			while (buffers.Count > 0)
+			{
+				received.Put(((ByteBuffer)buffers.Dequeue()).Buffer);
+			}
+			received.Put(buffer.Buffer, 0, buffer.Offset);
+			buffer.Clear();
+			received.Flip();
+			return received;
 		}
 
 		protected virtual void FinishSend(System.IAsyncResult result)
 		{
-			socket.EndSend(result);
+			try
+			{
+				socket.EndSend(result);
+			}
+			catch (System.Exception e)
+			{
+				// A send still pending when the socket closes ends here too.
+				lastError = e;
+				if (!disposed)
+				{
+					NotifyError();
+				}
+			}
 		}
 	}
 	/// <summary>
@@ -386,6 +464,16 @@ namespace miviNor.QQCore.Network
 		protected internal void BaseSend(ByteBuffer buffer)
 		{
 			base.Send(buffer);
+		}
+
+		protected internal void BaseNotifyConnect()
+		{
+			base.NotifyConnect();
+		}
+
+		protected internal void BaseNotifyError()
+		{
+			base.NotifyError();
 		}
 	}
 	/// <summary>

@@ -182,6 +182,7 @@ namespace miviNor.UI.Forms {
       this.messageHistoryBox.Size = new System.Drawing.Size(104, 96);
       this.messageHistoryBox.TabIndex = 1;
       this.messageHistoryBox.Text = "test";
+      this.messageHistoryBox.LinkClicked += new System.Windows.Forms.LinkClickedEventHandler(this.messageHistoryBox_LinkClicked);
       // 
       // rightContainer
       // 

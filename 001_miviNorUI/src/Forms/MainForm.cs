@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.ComponentModel;
+using System.Configuration;
 using System.Windows.Forms;
 using miviNor.UI.Menus;
 using miviNor.UI.Panels;
@@ -119,8 +120,9 @@ namespace miviNor.UI.Forms
 				contactsPanel.Adapter = guiAdapter;
 				guiAdapter.User.Udp = false;
 				networkLayerAdapter = new NetworkLayerAdapt(guiAdapter.User, guiAdapter);
-				// 连接服务器端口 (TCP)
-				networkLayerAdapter.Connect("218.17.209.23", 443);
+				// 连接服务器端口 (TCP); the settings ServerHost and ServerPort name another server
+				networkLayerAdapter.Connect(ConfigurationManager.AppSettings["ServerHost"] ?? "218.17.209.23",
+					int.Parse(ConfigurationManager.AppSettings["ServerPort"] ?? "443"));
 				contactsPanel.Show();
 			}
 		}

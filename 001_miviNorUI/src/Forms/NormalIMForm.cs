@@ -194,6 +194,7 @@ namespace miviNor.UI.Forms
 			this.messageHistoryBox.Size = new System.Drawing.Size(292, 162);
 			this.messageHistoryBox.TabIndex = 1;
 			this.messageHistoryBox.Text = "";
+			this.messageHistoryBox.LinkClicked += new System.Windows.Forms.LinkClickedEventHandler(this.messageHistoryBox_LinkClicked);
 			// 
 			// NormalIMForm
 			// 

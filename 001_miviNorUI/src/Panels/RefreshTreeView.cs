@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using miviNor.UI.Common;
-using miviNor.UI.Utilities;
 using miviNor.QQCore.Misc;
 using miviNor.QQCore.Bean;
 

@@ -1,10 +1,7 @@
 using System.Windows.Forms;
 using normalM=miviNor.UI.Beans.NormalIMStruct;
 using clusterM=miviNor.UI.Beans.ClusterIMStruct;
-using miviNor.UI.Common;
 using miviNor.UI.Forms;
-using miviNor.UI.Utilities;
-using miviNor.QQCore.Encoding;
 using miviNor.QQCore.Misc;
 using miviNor.QQCore.Bean;
 

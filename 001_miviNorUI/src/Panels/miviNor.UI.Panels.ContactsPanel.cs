@@ -5,7 +5,6 @@ using System.Drawing;
 using miviNor.QQCore;
 using miviNor.QQCore.Bean;
 using miviNor.QQCore.Misc;
-using miviNor.QQCore.EventArg;
 
 using miviNor.UI.Forms;
 

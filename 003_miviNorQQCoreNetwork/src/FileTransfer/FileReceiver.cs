@@ -29,6 +29,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 		public FileReceiver(QQClient client) : base(client)
 		{
 			processor = new FileReceiverPacketProcessor(this);
+			selector = Selector.Open();
 		}
 
 
@@ -140,12 +141,13 @@ namespace miviNor.QQCore.Network.FileTransfer
 				try
 				{
 					m = (bool)key.attachment;
-					// Datagrams on the socket not chosen by selectPort close and cancel that
-					// socket. Reads always go through dc, not key.socket.
-					if (m == major)
+					// While negotiating either socket is read. After that, datagrams on the socket
+					// not chosen by selectPort close and cancel that socket.
+					if (m == major || fileTransferStatus == FT_NEGOTIATING)
 					{
 						buffer.Clear();
-						dc.Receive(buffer.Buffer, buffer.Offset, buffer.Size, SocketFlags.None);
+						buffer.Offset = key.socket.Receive(buffer.Buffer, buffer.Offset, buffer.Size, SocketFlags.None);
+						buffer.Flip();
 						processor.processSelectedKeys(buffer);
 
 					}
@@ -192,6 +194,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 			else
 			{
 				fdp.Command = FileCommand.TransferFinished;
+				buffer.Clear();
 				fdp.fill(buffer);
 				buffer.Flip();
 				try

@@ -7,7 +7,6 @@ using System.IO;
 using miviNor;
 using miviNor.QQCore;
 using miviNor.QQCore.Bean;
-using miviNor.QQCore.misc;
 using miviNor.QQCore.Misc;
 using miviNor.QQCore.Network;
 using miviNor.QQCore.Network.Events;
