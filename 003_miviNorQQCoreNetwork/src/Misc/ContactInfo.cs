@@ -12,8 +12,6 @@ namespace miviNor.QQCore.Misc
 
 		public const int FACE = 2;
 
-		public const int FIELDS = 3;
-
 		public string[] infos;
 
 		public readonly int face = FACE;

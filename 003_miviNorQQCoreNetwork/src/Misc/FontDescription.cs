@@ -65,8 +65,7 @@ namespace miviNor.QQCore.Misc
 
 	public enum IMReplyType : byte
 	{
-		ToSB = 0x01,
-		Auto = 0x02
+		ToSB = 0x01
 	}
 
 	public enum IMEncoding : ushort
