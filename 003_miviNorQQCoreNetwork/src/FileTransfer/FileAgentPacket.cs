@@ -9,14 +9,5 @@ namespace miviNor.QQCore.Network.FileTransfer
 		public FileAgentPacket(FileWatcher watcher) : base(watcher)
 		{
 		}
-
-		protected internal override void InitFixedFields()
-		{
-			tag = PacketHeader.Unknown03;
-			source = ClientVersion.Client0C21;
-			refreshKey();
-			sender = watcher.MyQQ;
-			receiver = watcher.HisQQ;
-		}
 	}
 }

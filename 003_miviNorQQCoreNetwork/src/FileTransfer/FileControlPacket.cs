@@ -48,14 +48,5 @@ namespace miviNor.QQCore.Network.FileTransfer
 			in_.Get();
 			command = (FileCommand)in_.GetUShort();
 		}
-
-		protected internal override void InitFixedFields()
-		{
-			tag = PacketHeader.Unknown03;
-			source = ClientVersion.Client0C21;
-			refreshKey();
-			sender = watcher.MyQQ;
-			receiver = watcher.HisQQ;
-		}
 	}
 }

@@ -29,7 +29,18 @@ namespace miviNor.QQCore.Network.FileTransfer
 			this.watcher = watcher;
 		}
 
-		protected internal abstract void InitFixedFields();
+		/// <summary>
+		/// The fixed header fields of a direct transfer: tag 3, the client's version, a fresh key,
+		/// this side as sender and the peer as receiver.
+		/// </summary>
+		protected internal virtual void InitFixedFields()
+		{
+			tag = PacketHeader.Unknown03;
+			source = ClientVersion.Client0C21;
+			refreshKey();
+			sender = watcher.MyQQ;
+			receiver = watcher.HisQQ;
+		}
 
 		/// <summary>
 		/// A new random key for the next packet.
