@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using miviNor.QQCore.Misc;
 using miviNor.QQCore.Network;
@@ -77,6 +79,43 @@ namespace miviNor.Tests
 			Assert.True(Transfer(2500, true, out finished, out inProgress));
 			Assert.Equal(1, finished);
 			Assert.Equal(3, inProgress);
+		}
+
+		/// <summary>
+		/// The peer is gone once the port is chosen, so the abort's notice fails to go out; with no
+		/// handler subscribed the abort still ends the transfer.
+		/// </summary>
+		[Fact]
+		public void AbortWhenThePeerIsGoneEndsTheTransfer()
+		{
+			Socket gone = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+			gone.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+			int port = ((IPEndPoint)gone.LocalEndPoint).Port;
+			gone.Close();
+			FileReceiver receiver = new FileReceiver(FilePeer.LoopbackClient(10001));
+			receiver.MyLocalIp = receiver.HisLocalIp = receiver.HisInternetIp = Loopback;
+			receiver.HisMajorPort = receiver.HisMinorPort = port;
+			receiver.startMinorPort();
+			receiver.selectPort();
+			Assert.Equal(FileWatcher.FT_RECEIVING, receiver.FileTransferStatus);
+			receiver.Abort();
+		}
+
+		[Fact]
+		public void SelectorReportsOnlyTheReadySocket()
+		{
+			Socket quiet = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+			Socket ready = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+			quiet.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+			ready.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+			Selector selector = Selector.Open();
+			selector.Register(quiet, SelectionOP.Read, false);
+			selector.Register(ready, SelectionOP.Read, true);
+			ready.SendTo(new byte[] { 1 }, ready.LocalEndPoint);
+			Assert.Equal(1, selector.Select(5000000));
+			Assert.Equal(new object[] { true }, selector.SelectedKeys.Cast<SelectionKey>().Select(k => k.attachment));
+			quiet.Close();
+			ready.Close();
 		}
 
 		[Theory]

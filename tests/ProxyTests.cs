@@ -9,7 +9,8 @@ using Xunit;
 namespace miviNor.Tests
 {
 	/// <summary>
-	/// Goes through the real proxies that tests/proxies.sh starts to an echo server on port 17007.
+	/// Goes through the real proxies that tests/proxies.sh starts to an echo server on port 17007,
+	/// and through the selector beneath them.
 	/// </summary>
 	public class ProxyTests
 	{
@@ -73,18 +74,8 @@ namespace miviNor.Tests
 			};
 			selector.SocketSend += s => { };
 			selector.Start();
-			while (true)
-			{
-				try
-				{
-					selector.Initialize();
-					return selector;
-				}
-				catch (SelectorException)
-				{
-					Thread.Sleep(10);
-				}
-			}
+			selector.Initialize();
+			return selector;
 		}
 
 		private void AssertEchoes(Proxy proxy)
@@ -119,6 +110,38 @@ namespace miviNor.Tests
 		public void Socks5WithPasswordEchoes()
 		{
 			AssertEchoes(new Socks5TCP(null, "socks5", Local(11081), echo, "user", "pass"));
+		}
+
+		[Fact]
+		public void StreamClosedByThePeerIsReceivedOnce()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int receives = 0;
+			ClientSelector selector = new ClientSelector(SocketType.Stream, ProtocolType.Tcp);
+			selector.SocketConnect += s => { };
+			selector.SocketError += s => errored.Set();
+			selector.SocketReceive += s =>
+			{
+				Interlocked.Increment(ref receives);
+				received.Set();
+			};
+			selector.SocketSend += s => { };
+			selector.Start();
+			selector.Connect(listener.LocalEndpoint);
+			listener.AcceptSocket().Close();
+			try
+			{
+				Assert.True(received.WaitOne(10000));
+				Thread.Sleep(500);
+				Assert.Equal(1, receives);
+				Assert.Equal(0, selector.Receive().Size);
+			}
+			finally
+			{
+				selector.Dispose(true);
+				listener.Stop();
+			}
 		}
 
 		[Fact]

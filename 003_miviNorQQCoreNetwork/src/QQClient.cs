@@ -65,20 +65,7 @@ namespace miviNor.QQCore
 			selector.SocketReceive += OnReceive;
 			selector.SocketSend += OnSend;
 			selector.Start();
-			EndPoint endPoint = new IPEndPoint(Dns.GetHostAddresses(host)[0], port);
-			// The selector's thread marks it started; until then Connect refuses.
-			while (true)
-			{
-				try
-				{
-					selector.Connect(endPoint);
-					return;
-				}
-				catch (SelectorException)
-				{
-					System.Threading.Thread.Sleep(10);
-				}
-			}
+			selector.Connect(new IPEndPoint(Dns.GetHostAddresses(host)[0], port));
 		}
 
 		/// <summary>

@@ -144,8 +144,7 @@ namespace miviNor.QQCore.Network
 		}
 
 		/// <summary>
-		/// Start must come first: started is set by the polling thread, and the handlers are set by
-		/// Start.
+		/// Start must come first: it sets started and the handlers.
 		/// </summary>
 		public virtual void Connect(System.Net.EndPoint endPoint)
 		{
@@ -196,14 +195,15 @@ namespace miviNor.QQCore.Network
 		}
 
 		/// <summary>
-		/// The callbacks are set before the thread starts so that Run never begins an operation
-		/// with a null callback.
+		/// The callbacks and started are set before the thread starts, so that Run never begins an
+		/// operation with a null callback and Connect may follow at once.
 		/// </summary>
 		public void Start()
 		{
 			connectHandler = FinishConnect;
 			receiveHandler = FinishReceive;
 			sendHandler = FinishSend;
+			started = true;
 			new System.Threading.Thread(Run)
 			{
 				Name = $"ClientSelector {count++:X} Daemon"
@@ -261,9 +261,11 @@ namespace miviNor.QQCore.Network
 		protected virtual void FinishReceive(System.IAsyncResult result)
 		{
 			ByteBuffer byteBuffer = buffer;
+			int read;
 			try
 			{
-				byteBuffer.Offset += socket.EndReceive(result);
+				read = socket.EndReceive(result);
+				byteBuffer.Offset += read;
 			}
 			catch (SocketException e) when (e.SocketErrorCode == System.Net.Sockets.SocketError.WouldBlock)
 			{
@@ -286,6 +288,9 @@ namespace miviNor.QQCore.Network
 				buffers.Enqueue(buffer);
 				buffer = ByteBuffer.Allocate(bufferSize);
 			}
+			// A stream that gives no bytes was closed by the peer: the receive event tells of it
+			// once, and no further receive begins.
+			connected = read > 0 || socket.SocketType != SocketType.Stream;
 			NotifyReceive();
 			receiving = false;
 		}
@@ -587,21 +592,21 @@ namespace miviNor.QQCore.Network
 		}
 
 		/// <summary>
-		/// Fills selectedKeys from every registered key, not only from the sockets that Select left
-		/// in the lists. Error keys come first, then read keys, then write keys.
+		/// Fills selectedKeys from the keys of the sockets that Select left in the lists, that is
+		/// the ready ones. Error keys come first, then read keys, then write keys.
 		/// </summary>
 		private void PrepareKeys()
 		{
 			selectedKeys.Clear();
-			foreach (object key in errorRegistery.Keys)
+			foreach (object key in erroring)
 			{
 				selectedKeys.Add(errorRegistery[key]);
 			}
-			foreach (object key2 in readRegistery.Keys)
+			foreach (object key2 in readable)
 			{
 				selectedKeys.Add(readRegistery[key2]);
 			}
-			foreach (object key3 in writeRegistery.Keys)
+			foreach (object key3 in writable)
 			{
 				selectedKeys.Add(writeRegistery[key3]);
 			}

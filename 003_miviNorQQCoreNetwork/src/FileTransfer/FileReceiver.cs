@@ -122,8 +122,11 @@ namespace miviNor.QQCore.Network.FileTransfer
 					if (shutdown_Renamed_Field)
 					{
 						selector.Close();
-						if (useUdp && dc != null)
-							dc.Close();
+						// Both sockets are closed, whether or not selectPort chose one of them as dc.
+						if (dcMajor != null)
+							dcMajor.Close();
+						if (dcMinor != null)
+							dcMinor.Close();
 						break;
 					}
 				}
@@ -202,7 +205,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 					if (useUdp)
 						dc.Send(buffer.Buffer, buffer.Offset, buffer.Size, SocketFlags.None);
 				}
-				catch(IOException){}
+				catch(SocketException){}
 			}
 			Shutdown();
 			FireFileAbortedEvent();
@@ -279,7 +282,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 				if (useUdp)
 					dc.Send(buffer.Buffer, buffer.Offset, buffer.Size, SocketFlags.None);
 			}
-			catch(IOException){}
+			catch(SocketException){}
 		}
 
 

@@ -494,25 +494,29 @@ namespace miviNor.QQCore.Network.FileTransfer
 		protected internal virtual void FireFileAbortedEvent()
 		{
 			FileEvent e = new FileEvent(this);
-			FileAborted(this, e);
+			if (FileAborted != null)
+				FileAborted(this, e);
 		}
 
 		protected internal virtual void FireFileFinishedEvent()
 		{
 			FileEvent e = new FileEvent(this);
-			FileFinished(this, e);
+			if (FileFinished != null)
+				FileFinished(this, e);
 		}
 
 		protected internal virtual void FireFileInProgressEvent()
 		{
 			FileEvent e = new FileEvent(this);
-			FileInProgress(this, e);
+			if (FileInProgress != null)
+				FileInProgress(this, e);
 		}
 
 		protected internal virtual void FireFileConnectedEvent()
 		{
 			FileEvent e = new FileEvent(this);
-			FileConnected(this, e);
+			if (FileConnected != null)
+				FileConnected(this, e);
 		}
 
 
