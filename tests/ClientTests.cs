@@ -84,6 +84,14 @@ namespace miviNor.Tests
 				panel.RefreshAll(alice.Adapter.Cache);
 				Assert.Equal(3, panel.AllFriends.Nodes.Count);
 				Assert.Equal(2, panel.Clusters.Nodes.Count);
+
+				// In a window too small for the whole tree the last node can still be scrolled to.
+				panel.Size = new System.Drawing.Size(150, 60);
+				panel.Groupings.ExpandAll();
+				TreeNode last = panel.Clusters.LastNode;
+				last.EnsureVisible();
+				Application.DoEvents();
+				Assert.True(last.IsVisible);
 			}
 			server.Stop();
 		}
@@ -151,6 +159,12 @@ namespace miviNor.Tests
 				Assert.DoesNotContain("Alice", History(atEve));
 				Assert.Contains("10001", History(atEve));
 				Assert.DoesNotContain("不是成员", History(atBob));
+
+				atBob.Show();
+				atBob.HideOnClosing = true;
+				atBob.Close();
+				Assert.False(atBob.Visible);
+				Assert.Same(atBob, bob.Adapter.FormCollection.GetClusterForm(20001u));
 			}
 			server.Stop();
 		}

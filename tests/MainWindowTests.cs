@@ -69,6 +69,15 @@ namespace miviNor.Tests
 				Assert.True(login.SaveMyPassword.Enabled && login.AutoLogin.Enabled && login.DeleteMyInfomations.Enabled);
 				login.ButtonLogin.PerformClick();
 				Assert.Equal("10001", login.TextBoxUIN.Items.Cast<object>().Single().ToString());
+
+				// The password box holds filler once it has lost focus; the hashed password is kept.
+				login.TextBoxPassword.Focus();
+				login.TextBoxPassword.Text = "secret";
+				login.SaveMyUIN.Focus();
+				Application.DoEvents();
+				login.SaveMyPassword.Checked = true;
+				login.ButtonLogin.PerformClick();
+				Assert.Equal(miviNor.UI.Util.QQPassword("secret"), ((miviNor.UI.Beans.Password)login.TextBoxUIN.Items[1]).Base64Bytes);
 			}
 		}
 

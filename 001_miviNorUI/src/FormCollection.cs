@@ -32,13 +32,16 @@ namespace miviNor.UI
 		}
 
 		public NormalIMForm GetContactForm(Uin uin){
-			if(!formHash.Contains(uin)){
-				NormalIMForm form=new NormalIMForm(adapter);
-				// Window name and title are the uin in decimal.
-				form.Name=Convert.ToString((uint)uin);
-				form.Text=Convert.ToString((uint)uin);
-				formHash[uin]=form;
-				uinHash[form]=uin;
+			// As in GetClusterForm, the lock makes the check and insert one step.
+			lock(formHash){
+				if(!formHash.Contains(uin)){
+					NormalIMForm form=new NormalIMForm(adapter);
+					// Window name and title are the uin in decimal.
+					form.Name=Convert.ToString((uint)uin);
+					form.Text=Convert.ToString((uint)uin);
+					formHash[uin]=form;
+					uinHash[form]=uin;
+				}
 			}
 			return (NormalIMForm)formHash[uin];
 		}

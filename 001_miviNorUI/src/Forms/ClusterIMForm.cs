@@ -273,18 +273,21 @@ namespace miviNor.UI.Forms {
       if (disposing && components != null) {
         components.Dispose();
       }
+      if (disposing) font.Dispose();
       base.Dispose(disposing);
     }
 
     protected override void OnClosed(EventArgs e) {
       // The window takes itself off the adapter's list once it has really closed.
       if (Adapter != null) Adapter.Remove(this);
+      base.OnClosed(e);
     }
 
     protected override void OnClosing(System.ComponentModel.CancelEventArgs e) {
-      // With HideOnClosing set, closing is always cancelled, so OnClosed never runs and the
-      // adapter keeps this window.
+      // With HideOnClosing set, closing is always cancelled and the window is hidden instead, so
+      // OnClosed never runs and the adapter keeps this window.
       e.Cancel = hideOnClosing;
+      if (hideOnClosing) Hide();
       base.OnClosing(e);
     }
 
@@ -334,6 +337,7 @@ namespace miviNor.UI.Forms {
     }
 
     private void sendButton_Click(object sender, EventArgs e) {
+      if (inputBox.TextLength == 0) return;
       adapter.SendClusterIM(this, font, Color.Black, inputBox.Text);
       // Clears the box right after handing the text to the adapter, whatever the send outcome.
       inputBox.Text = null;

@@ -220,25 +220,29 @@ namespace miviNor.UI.Forms
 				{
 					components.Dispose();
 				}
+				font.Dispose();
 			}
 			base.Dispose( disposing );
 		}
 
 		/// <summary>
 		/// The form removes itself from the adapter so the adapter stops routing messages to a
-		/// closed window. base.OnClosed is not called here.
+		/// closed window.
 		/// </summary>
 		protected override void OnClosed(EventArgs e)
 		{
 			if(adapter != null)
 				adapter.Remove(this);
+			base.OnClosed(e);
 		}
 
 		protected override void OnClosing(CancelEventArgs e)
 		{
-			// When HideOnClosing is true, every close request is cancelled, so OnClosed never runs
-			// and the form stays registered.
+			// When HideOnClosing is true, every close request is cancelled and the form is hidden
+			// instead, so OnClosed never runs and the form stays registered.
 			e.Cancel = hideOnClosing;
+			if(hideOnClosing)
+				Hide();
 			base.OnClosing(e);
 		}
 
@@ -313,7 +317,9 @@ namespace miviNor.UI.Forms
 		private void sendButton_Click(object sender, EventArgs e)
 		{
 			// The input is cleared right after the send call, whatever the result. Empty text is
-			// still passed on to SendNormalIM.
+			// not sent.
+			if(inputBox.TextLength == 0)
+				return;
 			adapter.SendNormalIM(this, font, Color.Black, inputBox.Text);
 			inputBox.Text = null;
 		}

@@ -83,9 +83,8 @@ namespace miviNor.UI.Panels
 			Controls.Add(this.groupings);
 			this.groupings.Nodes.Add(this.allFriends);
 			this.groupings.Nodes.Add(this.clusters);
-			// Scrolling is turned off on the tree, so nodes past the visible area cannot be
-			// scrolled to.
-			this.groupings.Scrollable = false;
+			// Scrolling is on, so nodes past the visible area can be scrolled to.
+			this.groupings.Scrollable = true;
 
 			this.SuspendLayout();
 			this.groupings.Location = new System.Drawing.Point(0, 0);

@@ -285,8 +285,9 @@ namespace miviNor.UI.Panels
 		}
 
 		/// <summary>
-		/// Nothing is recorded unless "save my number" is ticked. The typed password is stored only
-		/// when "save my password" is also ticked.
+		/// Nothing is recorded unless "save my number" is ticked. The password, as Util.QQPassword
+		/// gives it, is stored in base64 only when "save my password" is also ticked; the box holds
+		/// only filler by then.
 		/// </summary>
 		private void button1_Click(object sender, EventArgs e) {
 			Button ok = (Button) sender;
@@ -294,7 +295,7 @@ namespace miviNor.UI.Panels
 				return;
 			string uin = this.textBoxUIN.Text;
 			if (this.saveMyPassword.Checked)
-				this.textBoxUIN.Items.Add(new Password(uin, this.textBoxPassword.Text));
+				this.textBoxUIN.Items.Add(new Password(uin, this.currentPassword == null ? null : Convert.ToBase64String(this.currentPassword)));
 			else
 				this.textBoxUIN.Items.Add(new Password(uin));
 		}
