@@ -235,6 +235,7 @@ namespace DALDENO.UI.Forms
         	this.messageHistoryBox.Size = new System.Drawing.Size(104, 90);
         	this.messageHistoryBox.TabIndex = 1;
         	this.messageHistoryBox.Text = "test";
+        	this.messageHistoryBox.LinkClicked += new System.Windows.Forms.LinkClickedEventHandler(this.messageHistoryBox_LinkClicked);
         	// 
         	// rightContainer
         	// 
@@ -329,6 +330,7 @@ namespace DALDENO.UI.Forms
 				{
 					components.Dispose();
 				}
+				font.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -337,14 +339,17 @@ namespace DALDENO.UI.Forms
 		{
 			if(adapter!=null)
 				adapter.Remove(this);
+			base.OnClosed(e);
 		}
 		/// <summary>
-		/// When hideOnClosing is true the close is cancelled, so OnClosed never runs and the form
-		/// stays registered with the adapter.
+		/// When hideOnClosing is true the close is cancelled and the form is hidden instead, so
+		/// OnClosed never runs and the form stays registered with the adapter.
 		/// </summary>
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
 			e.Cancel = hideOnClosing;
+			if(hideOnClosing)
+				Hide();
 			base.OnClosing(e);
 		}
 		public void Enqueue(ClusterIMStruct im)

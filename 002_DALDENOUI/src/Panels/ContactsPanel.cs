@@ -90,7 +90,7 @@ namespace DALDENO.UI.Panels
 			groupings.Nodes.Add(this.allFriends);
 			groupings.Nodes.Add(this.clusters);
 			
-			groupings.Scrollable = false;
+			groupings.Scrollable = true;
 			
 			// 设置联系人settings
 			this.SuspendLayout();

@@ -301,7 +301,8 @@ namespace DALDENO.UI.Panels {
             if (this.saveMyPassword.Checked) {
                 // Each click adds a new entry, so the same number can appear in the list more than
                 // once.
-                textBoxUIN.Items.Add(new Password(uinStr, this.textBoxPassword.Text));
+                // The box holds only filler by now, so the hashed password is kept, in base64.
+                textBoxUIN.Items.Add(new Password(uinStr, currentPassword == null ? null : Convert.ToBase64String(currentPassword)));
             } else {
                 textBoxUIN.Items.Add(new Password(uinStr));
             }
