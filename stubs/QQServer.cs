@@ -115,7 +115,12 @@ namespace miviNor.Stubs
 		public void Stop()
 		{
 			listener.Stop();
-			foreach (Session session in new ArrayList(online.Values))
+			ArrayList sessions;
+			lock (online.SyncRoot)
+			{
+				sessions = new ArrayList(online.Values);
+			}
+			foreach (Session session in sessions)
 			{
 				session.Socket.Close();
 			}
