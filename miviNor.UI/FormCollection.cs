@@ -52,8 +52,8 @@ namespace miviNor.UI
 			lock(formHash){
 				if(!formHash.Contains(clusterId)){
 					ClusterIMForm form=new ClusterIMForm(adapter);
-					form.Name=Convert.ToString((object)clusterId);
-					form.Text=Convert.ToString((object)clusterId);
+					form.Name=Convert.ToString(clusterId);
+					form.Text=Convert.ToString(clusterId);
 					formHash[clusterId]=form;
 					clusterIdHash[form]=clusterId;
 				}

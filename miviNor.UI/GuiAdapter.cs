@@ -1,6 +1,5 @@
 using System.Windows.Forms;
-using normalM=miviNor.UI.Beans.NormalIMStruct;
-using clusterM=miviNor.UI.Beans.ClusterIMStruct;
+using miviNor.UI.Beans;
 using miviNor.UI.Forms;
 using miviNor.UI.Panels;
 using miviNor.QQCore.Misc;
@@ -78,14 +77,14 @@ namespace miviNor.UI
 			// The first message from a sender creates that sender's window; later ones reuse it. The
 			// window and its timer must belong to the panel's thread, so it is got there.
 			NormalIMForm form=(NormalIMForm)panel.Invoke(new System.Func<Uin,NormalIMForm>(collection.GetContactForm),header.Sender);
-			form.Enqueue(new normalM(header,normalHeader,normalIM));
+			form.Enqueue(new NormalIMStruct(header,normalHeader,normalIM));
 		}
 
 		
 		public override void IMReceive_ClusterIM0(ReceiveIMHeader header, ClusterIM clusterIM)
 		{
-			miviNor.UI.Forms.ClusterIMForm form=(ClusterIMForm)panel.Invoke(new System.Func<ClusterId,ClusterIMForm>(collection.GetClusterForm),clusterIM.ExternalId);
-			form.Enqueue(new clusterM(header,clusterIM));
+			ClusterIMForm form=(ClusterIMForm)panel.Invoke(new System.Func<ClusterId,ClusterIMForm>(collection.GetClusterForm),clusterIM.ExternalId);
+			form.Enqueue(new ClusterIMStruct(header,clusterIM));
 
 		}
 
@@ -153,7 +152,7 @@ namespace miviNor.UI
 		}
 
 		
-		readonly private miviNor.UI.Panels.ContactsPanel panel;
+		readonly private ContactsPanel panel;
 		readonly private QQUser user;
 		readonly private FormCollection collection;
 	}

@@ -41,7 +41,7 @@ public class Util
 
 		public static Font GetFont(FontDescription value)
 		{
-			FontStyle fontStyle=(FontStyle)0;
+			FontStyle fontStyle=FontStyle.Regular;
 			if(value.Bold)
 				fontStyle|=FontStyle.Bold;
 			if(value.Italic)

@@ -115,7 +115,7 @@ namespace miviNor.UI.Panels
 
 			if (this.Clusters.Nodes.Count == 0 && cache.ClusterIds.Count != 0) {
 				foreach (ClusterId clusterid in cache.ClusterIds) {
-					TreeNode node = new TreeNode(Convert.ToString((object) clusterid));
+					TreeNode node = new TreeNode(Convert.ToString(clusterid));
 					node.Tag = clusterid;
 					this.Clusters.Nodes.Add(node);
 				}

@@ -173,7 +173,7 @@ namespace miviNor.UI.Panels
 			this.saveMyUIN.Size = new System.Drawing.Size(120, 22);
 			this.saveMyUIN.TabIndex = 2;
 			this.saveMyUIN.Text = "保存我的QQ号(&U)";
-			this.saveMyUIN.CheckedChanged += new EventHandler(this.checkBox1_SetButtonEnabled);
+			this.saveMyUIN.CheckedChanged += new EventHandler(this.saveMyUIN_CheckedChanged);
 			// The delete link, the save-password box and the auto-login box start disabled;
 			// ticking "save my number" enables them.
 			this.deleteMyInfomations.Enabled = false;
@@ -183,7 +183,7 @@ namespace miviNor.UI.Panels
 			this.deleteMyInfomations.Size = new System.Drawing.Size(120, 22);
 			this.deleteMyInfomations.TabIndex = 5;
 			this.deleteMyInfomations.Text = "删除我的信息";
-			this.deleteMyInfomations.LinkClicked += new LinkLabelLinkClickedEventHandler(this.label3_DeleteMyInfomations);
+			this.deleteMyInfomations.LinkClicked += new LinkLabelLinkClickedEventHandler(this.deleteMyInfomations_LinkClicked);
 			this.saveMyPassword.Enabled = false;
 			this.saveMyPassword.FlatStyle = FlatStyle.System;
 			this.saveMyPassword.Location = new System.Drawing.Point(20, 120);
@@ -191,7 +191,7 @@ namespace miviNor.UI.Panels
 			this.saveMyPassword.Size = new System.Drawing.Size(120, 22);
 			this.saveMyPassword.TabIndex = 3;
 			this.saveMyPassword.Text = "保存我的密码(&R)";
-			this.saveMyPassword.CheckedChanged += new EventHandler(this.checkBox2_SaveMyPassWord);
+			this.saveMyPassword.CheckedChanged += new EventHandler(this.saveMyPassword_CheckedChanged);
 			this.autoLogin.Enabled = false;
 			this.autoLogin.FlatStyle = FlatStyle.System;
 			this.autoLogin.Location = new System.Drawing.Point(20, 140);
@@ -205,7 +205,7 @@ namespace miviNor.UI.Panels
 			this.buttonLogin.Name = "buttonLogin";
 			this.buttonLogin.TabIndex = 6;
 			this.buttonLogin.Text = "登录";
-			this.buttonLogin.Click += new EventHandler(this.button1_Click);
+			this.buttonLogin.Click += new EventHandler(this.buttonLogin_Click);
 			this.advanced.AutoSize = true;
 			this.advanced.FlatStyle = FlatStyle.System;
 			this.advanced.Location = new System.Drawing.Point(200 - 60, 240);
@@ -256,21 +256,20 @@ namespace miviNor.UI.Panels
 		/// <summary>
 		/// The save-password, auto-login and delete options all depend on saving the number.
 		/// </summary>
-		private void checkBox1_SetButtonEnabled(object sender, EventArgs e) {
+		private void saveMyUIN_CheckedChanged(object sender, EventArgs e) {
 			CheckBox checkbox = (CheckBox) sender;
 			this.saveMyPassword.Enabled = checkbox.Checked;
 			this.autoLogin.Enabled = checkbox.Checked;
 			this.deleteMyInfomations.Enabled = checkbox.Checked;
 		}
 
-		private void label3_DeleteMyInfomations(object sender, LinkLabelLinkClickedEventArgs e) {
-			LinkLabel label = (LinkLabel) sender;
+		private void deleteMyInfomations_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
 		}
 
 		/// <summary>
 		/// Unticking clears the box, so a remembered password can no longer be reused.
 		/// </summary>
-		private void checkBox2_SaveMyPassWord(object sender, EventArgs e) {
+		private void saveMyPassword_CheckedChanged(object sender, EventArgs e) {
 			CheckBox checkbox = (CheckBox) sender;
 			if (checkbox.Checked)
 				this.textBoxPassword.Enabled = false;
@@ -281,7 +280,6 @@ namespace miviNor.UI.Panels
 		}
 
 		private void autoLogin_CheckedChanged(object sender, EventArgs e) {
-			CheckBox checkbox = (CheckBox) sender;
 		}
 
 		/// <summary>
@@ -289,8 +287,7 @@ namespace miviNor.UI.Panels
 		/// gives it, is stored in base64 only when "save my password" is also ticked; the box holds
 		/// only filler by then.
 		/// </summary>
-		private void button1_Click(object sender, EventArgs e) {
-			Button ok = (Button) sender;
+		private void buttonLogin_Click(object sender, EventArgs e) {
 			if (!this.saveMyUIN.Checked)
 				return;
 			string uin = this.textBoxUIN.Text;

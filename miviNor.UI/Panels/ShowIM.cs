@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using normalM=miviNor.UI.Beans.NormalIMStruct;
-using clusterM=miviNor.UI.Beans.ClusterIMStruct;
 using miviNor.UI.Forms;
 using miviNor.QQCore.Misc;
 using miviNor.QQCore.Bean;
