@@ -260,12 +260,11 @@ namespace miviNor.QQCore.Network
 		/// </summary>
 		protected virtual void FinishReceive(System.IAsyncResult result)
 		{
-			ByteBuffer byteBuffer = buffer;
 			int read;
 			try
 			{
 				read = socket.EndReceive(result);
-				byteBuffer.Offset += read;
+				buffer.Offset += read;
 			}
 			catch (SocketException e) when (e.SocketErrorCode == System.Net.Sockets.SocketError.WouldBlock)
 			{
@@ -602,13 +601,13 @@ namespace miviNor.QQCore.Network
 			{
 				selectedKeys.Add(errorRegistery[key]);
 			}
-			foreach (object key2 in readable)
+			foreach (object key in readable)
 			{
-				selectedKeys.Add(readRegistery[key2]);
+				selectedKeys.Add(readRegistery[key]);
 			}
-			foreach (object key3 in writable)
+			foreach (object key in writable)
 			{
-				selectedKeys.Add(writeRegistery[key3]);
+				selectedKeys.Add(writeRegistery[key]);
 			}
 		}
 

@@ -329,12 +329,12 @@ namespace miviNor.QQCore.Network.FileTransfer
 			out_.PutUInt(watcher.MaxFragmentSize);
 			out_.Put(watcher.FileMD5);
 			out_.Put(watcher.FileNameMD5);
-			byte[] b = Util.GetBytes(watcher.FileName);
+			byte[] nameBytes = Util.GetBytes(watcher.FileName);
 			// The name length is written before the 8 zero bytes, but the name bytes come after
 			// them. parseBasicInfo reads them in that same order.
-			out_.PutUShort((ushort)b.Length);	
+			out_.PutUShort((ushort)nameBytes.Length);	
 			out_.PutLong(0);
-			out_.Put(b);
+			out_.Put(nameBytes);
 		}
 
 		internal void parse(ByteBuffer in_)

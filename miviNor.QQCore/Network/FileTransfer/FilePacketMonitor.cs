@@ -56,9 +56,8 @@ namespace miviNor.QQCore.Network.FileTransfer
 			if (list.Count >= THRESHOLD)
 				for (int i = 0; i < THRESHOLD / 2; i++)
 				{
-					object o = list[0];
+					object key = list[0];
 					list.RemoveAt(0);
-					object key = ((object)o);
 					hash.Remove(key);
 				}
 			return false;

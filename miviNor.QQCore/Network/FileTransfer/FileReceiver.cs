@@ -61,7 +61,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 					break;
 			}
 			// This must run before send(), since send writes through dc.
-			dc = major == true ? dcMajor : dcMinor;
+			dc = major ? dcMajor : dcMinor;
 
 			
 			fcp.Command = FileCommand.NotifyIPAck;
@@ -115,11 +115,11 @@ namespace miviNor.QQCore.Network.FileTransfer
 			{
 				try
 				{
-					if ((selector.Select()) > 0)
+					if (selector.Select() > 0)
 					{
 						processSelectedKeys();
 					}
-					if (shutdown_Renamed_Field)
+					if (shutdown)
 					{
 						selector.Close();
 						// Both sockets are closed, whether or not selectPort chose one of them as dc.
@@ -138,15 +138,15 @@ namespace miviNor.QQCore.Network.FileTransfer
 
 		private void processSelectedKeys()
 		{
-			bool m;
+			bool isMajor;
 			foreach(SelectionKey key in selector.SelectedKeys)
 			{
 				try
 				{
-					m = (bool)key.attachment;
+					isMajor = (bool)key.attachment;
 					// While negotiating either socket is read. After that, datagrams on the socket
 					// not chosen by selectPort close and cancel that socket.
-					if (m == major || fileTransferStatus == FT_NEGOTIATING)
+					if (isMajor == major || fileTransferStatus == FT_NEGOTIATING)
 					{
 						buffer.Clear();
 						buffer.Offset = key.socket.Receive(buffer.Buffer, buffer.Offset, buffer.Size, SocketFlags.None);
@@ -178,7 +178,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 				catch(IOException){}
 			}
 			// The flag is set before WakeUp so the loop in Run sees it right after Select returns.
-			shutdown_Renamed_Field = true;
+			shutdown = true;
 			if (selector != null)
 				selector.WakeUp();
 		}
@@ -216,7 +216,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 		public override void Finish()
 		{
 			Shutdown();
-			this.FileTransferStatus = 0;
+			this.FileTransferStatus = FT_NONE;
 			FireFileFinishedEvent();
 		}
 

@@ -71,7 +71,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 		protected internal FileDataPacket fdp;
 		protected internal FileControlPacket fcp;
 		protected internal Selector selector;
-		protected internal bool shutdown_Renamed_Field;
+		protected internal bool shutdown;
 		protected internal ByteBuffer buffer;
 		protected internal bool useUdp;
 		protected internal bool major;
@@ -473,7 +473,7 @@ namespace miviNor.QQCore.Network.FileTransfer
 			fdp = new FileDataPacket(this);
 			fcp = new FileControlPacket(this);
 			monitor = new FilePacketMonitor();
-			shutdown_Renamed_Field = false;
+			shutdown = false;
 			fileTransferStatus = FT_NONE;
 			// Sized to the largest UDP payload so a whole datagram fits in one receive.
 			buffer = ByteBuffer.Allocate(65535);

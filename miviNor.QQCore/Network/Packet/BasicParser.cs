@@ -1,4 +1,6 @@
 using miviNor.QQCore.Bean;
+using miviNor.QQCore.Network.Packet.In;
+using miviNor.QQCore.Network.Packet.Out;
 
 namespace miviNor.QQCore.Network.Packet
 {
@@ -70,12 +72,12 @@ namespace miviNor.QQCore.Network.Packet
 			{
 				return false;
 			}
-			bool tcp = CheckTcp(buf);
-			if (!tcp)
+			bool accepted = CheckTcp(buf);
+			if (!accepted)
 			{
-				tcp = CheckUdp(buf);
+				accepted = CheckUdp(buf);
 			}
-			return tcp;
+			return accepted;
 		}
 
 		/// <summary>
@@ -166,64 +168,64 @@ namespace miviNor.QQCore.Network.Packet
 				switch (command)
 				{
 				case Command.KeepAlive:
-					return new miviNor.QQCore.Network.Packet.In.KeepAliveReplyPacket(buf, length, user);
+					return new KeepAliveReplyPacket(buf, length, user);
 				case Command.ModifyInfo:
-					return new miviNor.QQCore.Network.Packet.In.ModifyInfoReplyPacket(buf, length, user);
+					return new ModifyInfoReplyPacket(buf, length, user);
 				case Command.SearchUser:
-					return new miviNor.QQCore.Network.Packet.In.SearchUserReplyPacket(buf, length, user);
+					return new SearchUserReplyPacket(buf, length, user);
 				case Command.AddFriend:
-					return new miviNor.QQCore.Network.Packet.In.AddFriendReplyPacket(buf, length, user);
+					return new AddFriendReplyPacket(buf, length, user);
 				case Command.DeleteFriend:
-					return new miviNor.QQCore.Network.Packet.In.DeleteFriendReplyPacket(buf, length, user);
+					return new DeleteFriendReplyPacket(buf, length, user);
 				case Command.RemoveSelf:
-					return new miviNor.QQCore.Network.Packet.In.RemoveSelfReplyPacket(buf, length, user);
+					return new RemoveSelfReplyPacket(buf, length, user);
 				case Command.AddFriendAuth:
-					return new miviNor.QQCore.Network.Packet.In.AddFriendAuthReplyPacket(buf, length, user);
+					return new AddFriendAuthReplyPacket(buf, length, user);
 				case Command.GetUserInfo:
-					return new miviNor.QQCore.Network.Packet.In.GetUserInfoReplyPacket(buf, length, user);
+					return new GetUserInfoReplyPacket(buf, length, user);
 				case Command.ChangeStatus:
-					return new miviNor.QQCore.Network.Packet.In.ChangeStatusReplyPacket(buf, length, user);
+					return new ChangeStatusReplyPacket(buf, length, user);
 				case Command.SendIM:
-					return new miviNor.QQCore.Network.Packet.In.SendIMReplyPacket(buf, length, user);
+					return new SendIMReplyPacket(buf, length, user);
 				case Command.RecvIM:
-					return new miviNor.QQCore.Network.Packet.In.ReceiveIMPacket(buf, length, user);
+					return new ReceiveIMPacket(buf, length, user);
 				case Command.RequestFace:
-					return new miviNor.QQCore.Network.Packet.In.LoginReplyPacket(buf, length, user);
+					return new LoginReplyPacket(buf, length, user);
 				case Command.BeginTransfer:
-					return new miviNor.QQCore.Network.Packet.In.GetFriendListReplyPacket(buf, length, user);
+					return new GetFriendListReplyPacket(buf, length, user);
 				case Command.GetFriendOnline:
-					return new miviNor.QQCore.Network.Packet.In.GetFriendOnlineReplyPacket(buf, length, user);
+					return new GetFriendOnlineReplyPacket(buf, length, user);
 				case Command.UploadFriendGrouping:
-					return new miviNor.QQCore.Network.Packet.In.UploadGroupFriendReplyPacket(buf, length, user);
+					return new UploadGroupFriendReplyPacket(buf, length, user);
 				case Command.GroupDataOp:
-					return new miviNor.QQCore.Network.Packet.In.GroupDataOpReplyPacket(buf, length, user);
+					return new GroupDataOpReplyPacket(buf, length, user);
 				case Command.FriendDataOp:
-					return new miviNor.QQCore.Network.Packet.In.FriendDataOpReplyPacket(buf, length, user);
+					return new FriendDataOpReplyPacket(buf, length, user);
 				case Command.ClusterCommand:
-					return new miviNor.QQCore.Network.Packet.In.ClusterCommandReplyPacket(buf, length, user);
+					return new ClusterCommandReplyPacket(buf, length, user);
 				case Command.RequestKey:
-					return new miviNor.QQCore.Network.Packet.In.RequestKeyReplyPacket(buf, length, user);
+					return new RequestKeyReplyPacket(buf, length, user);
 				case Command.SendSMS:
-					return new miviNor.QQCore.Network.Packet.In.SendSMSReplyPacket(buf, length, user);
+					return new SendSMSReplyPacket(buf, length, user);
 				case Command.RequestLoginToken:
-					return new miviNor.QQCore.Network.Packet.In.RequestLoginTokenReplyPacket(buf, length, user);
+					return new RequestLoginTokenReplyPacket(buf, length, user);
 				case Command.RecvMsgSys:
-					return new miviNor.QQCore.Network.Packet.In.SystemNotificationPacket(buf, length, user);
+					return new SystemNotificationPacket(buf, length, user);
 				case Command.RecvFriendChangeStatus:
-					return new miviNor.QQCore.Network.Packet.In.FriendChangeStatusPacket(buf, length, user);
+					return new FriendChangeStatusPacket(buf, length, user);
 				case Command.DownloadFriendGrouping:
-					return new miviNor.QQCore.Network.Packet.In.DownloadGroupFriendReplyPacket(buf, length, user);
+					return new DownloadGroupFriendReplyPacket(buf, length, user);
 				case Command.AdvancedSearch:
-					return new miviNor.QQCore.Network.Packet.In.AdvancedSearchUserReplyPacket(buf, length, user);
+					return new AdvancedSearchUserReplyPacket(buf, length, user);
 				case Command.ClusterDataOp:
-					return new miviNor.QQCore.Network.Packet.In.GetTempClusterOnlineMemberReplyPacket(buf, length, user);
+					return new GetTempClusterOnlineMemberReplyPacket(buf, length, user);
 				}
 			}
 			catch (PacketParseException)
 			{
 				buf.Offset = offset;
 			}
-			return new miviNor.QQCore.Network.Packet.In.UnknownInPacket(buf, length, user);
+			return new UnknownInPacket(buf, length, user);
 		}
 
 		/// <summary>
@@ -237,60 +239,60 @@ namespace miviNor.QQCore.Network.Packet
 				switch (command)
 				{
 				case Command.Logout:
-					return new miviNor.QQCore.Network.Packet.Out.LogoutPacket(buf, length, user);
+					return new LogoutPacket(buf, length, user);
 				case Command.KeepAlive:
-					return new miviNor.QQCore.Network.Packet.Out.KeepAlivePacket(buf, length, user);
+					return new KeepAlivePacket(buf, length, user);
 				case Command.ModifyInfo:
-					return new miviNor.QQCore.Network.Packet.Out.ModifyInfoPacket(buf, length, user);
+					return new ModifyInfoPacket(buf, length, user);
 				case Command.SearchUser:
-					return new miviNor.QQCore.Network.Packet.Out.SearchUserPacket(buf, length, user);
+					return new SearchUserPacket(buf, length, user);
 				case Command.AddFriend:
-					return new miviNor.QQCore.Network.Packet.Out.AddFriendPacket(buf, length, user);
+					return new AddFriendPacket(buf, length, user);
 				case Command.DeleteFriend:
-					return new miviNor.QQCore.Network.Packet.Out.DeleteFriendPacket(buf, length, user);
+					return new DeleteFriendPacket(buf, length, user);
 				case Command.RemoveSelf:
-					return new miviNor.QQCore.Network.Packet.Out.RemoveSelfPacket(buf, length, user);
+					return new RemoveSelfPacket(buf, length, user);
 				case Command.AddFriendAuth:
-					return new miviNor.QQCore.Network.Packet.Out.AddFriendAuthPacket(buf, length, user);
+					return new AddFriendAuthPacket(buf, length, user);
 				case Command.GetUserInfo:
-					return new miviNor.QQCore.Network.Packet.Out.GetUserInfoPacket(buf, length, user);
+					return new GetUserInfoPacket(buf, length, user);
 				case Command.ChangeStatus:
-					return new miviNor.QQCore.Network.Packet.Out.ChangeStatusPacket(buf, length, user);
+					return new ChangeStatusPacket(buf, length, user);
 				case Command.SendIM:
-					return new miviNor.QQCore.Network.Packet.Out.SendIMPacket(buf, length, user);
+					return new SendIMPacket(buf, length, user);
 				case Command.RecvIM:
-					return new miviNor.QQCore.Network.Packet.Out.ReceiveIMReplyPacket(buf, length, user);
+					return new ReceiveIMReplyPacket(buf, length, user);
 				case Command.RequestFace:
-					return new miviNor.QQCore.Network.Packet.Out.LoginPacket(buf, length, user);
+					return new LoginPacket(buf, length, user);
 				case Command.BeginTransfer:
-					return new miviNor.QQCore.Network.Packet.Out.GetFriendListPacket(buf, length, user);
+					return new GetFriendListPacket(buf, length, user);
 				case Command.GetFriendOnline:
-					return new miviNor.QQCore.Network.Packet.Out.GetFriendOnlinePacket(buf, length, user);
+					return new GetFriendOnlinePacket(buf, length, user);
 				case Command.ClusterCommand:
-					return new miviNor.QQCore.Network.Packet.Out.ClusterCommandPacket(buf, length, user);
+					return new ClusterCommandPacket(buf, length, user);
 				case Command.RequestKey:
-					return new miviNor.QQCore.Network.Packet.Out.RequestKeyPacket(buf, length, user);
+					return new RequestKeyPacket(buf, length, user);
 				case Command.SendSMS:
-					return new miviNor.QQCore.Network.Packet.Out.SendSMSPacket(buf, length, user);
+					return new SendSMSPacket(buf, length, user);
 				case Command.RequestLoginToken:
-					return new miviNor.QQCore.Network.Packet.Out.RequestLoginTokenPacket(buf, length, user);
+					return new RequestLoginTokenPacket(buf, length, user);
 				case Command.UploadFriendGrouping:
-					return new miviNor.QQCore.Network.Packet.Out.UploadGroupFriendPacket(buf, length, user);
+					return new UploadGroupFriendPacket(buf, length, user);
 				case Command.DownloadFriendGrouping:
-					return new miviNor.QQCore.Network.Packet.Out.DownloadGroupFriendPacket(buf, length, user);
+					return new DownloadGroupFriendPacket(buf, length, user);
 				case Command.GroupDataOp:
-					return new miviNor.QQCore.Network.Packet.Out.GroupDataOpPacket(buf, length, user);
+					return new GroupDataOpPacket(buf, length, user);
 				case Command.FriendDataOp:
-					return new miviNor.QQCore.Network.Packet.Out.FriendDataOpPacket(buf, length, user);
+					return new FriendDataOpPacket(buf, length, user);
 				case Command.AdvancedSearch:
-					return new miviNor.QQCore.Network.Packet.Out.AdvancedSearchUserPacket(buf, length, user);
+					return new AdvancedSearchUserPacket(buf, length, user);
 				}
 			}
 			catch (PacketParseException)
 			{
 				buf.Offset = offset;
 			}
-			return new miviNor.QQCore.Network.Packet.Out.UnknownOutPacket(buf, length, user);
+			return new UnknownOutPacket(buf, length, user);
 		}
 
 		/// <summary>

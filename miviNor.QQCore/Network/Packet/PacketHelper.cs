@@ -41,7 +41,7 @@ namespace miviNor.QQCore.Network.Packet
 		{
 			if (parser == null)
 			{
-				for (int i = 0; i < 2; i++)
+				for (int i = 0; i < PARSER_COUNT; i++)
 				{
 					if (parsers[i].Accept(buf))
 					{
@@ -62,9 +62,9 @@ namespace miviNor.QQCore.Network.Packet
 			int offset = buf.Offset;
 			// The duplicate check runs before parsing. Duplicates are dropped unless they need a
 			// reply or debug is on.
-			bool flag = parser.IsDuplicated(buf);
+			bool duplicated = parser.IsDuplicated(buf);
 			bool duplicatedNeedReply = parser.DuplicatedNeedReply;
-			if (flag && !duplicatedNeedReply && !debug)
+			if (duplicated && !duplicatedNeedReply && !debug)
 			{
 				// Skips past the dropped packet and clears the parser so the next packet is
 				// detected again.
@@ -75,7 +75,7 @@ namespace miviNor.QQCore.Network.Packet
 			try
 			{
 				InPacket inPacket = parser.ParseIncoming(buf, length, user);
-				inPacket.Duplicated = flag;
+				inPacket.Duplicated = duplicated;
 				return inPacket;
 			}
 			catch (PacketParseException arg)
