@@ -148,8 +148,8 @@ namespace DALDENO.UI.Panels
 		/// </summary>
 		private void groupings_DoubleClick(object sender, System.EventArgs e)
 		{
-			TreeView temp = (TreeView) sender;
-			TreeNode node = temp.SelectedNode;
+			TreeView groupings = (TreeView) sender;
+			TreeNode node = groupings.SelectedNode;
 			
 			// 如果是单个用户
 			if( node.Tag is QQFriend)

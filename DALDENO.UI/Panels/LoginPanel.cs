@@ -272,7 +272,6 @@ namespace DALDENO.UI.Panels {
         }
 
         private void deleteMyInfomations_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
-            LinkLabel label = (LinkLabel)sender;
         }
 
         private void saveMyPassword_CheckedChanged(object sender, EventArgs e) {
@@ -288,11 +287,9 @@ namespace DALDENO.UI.Panels {
         }
 
         private void autoLogin_CheckedChanged(object sender, EventArgs e) {
-            CheckBox checkBox = (CheckBox)sender;
         }
 
         private void buttonLogin_Click(object sender, EventArgs e) {
-            Button button = (Button)sender;
             // Nothing is added to the list unless the account number is to be remembered.
             if (!this.saveMyUIN.Checked) {
                 return;
