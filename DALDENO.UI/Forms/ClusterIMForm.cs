@@ -379,18 +379,18 @@ namespace DALDENO.UI.Forms
 		{
 			messageHistoryBox.BeginUpdate();
             
-			int start = (int) messageHistoryBox.TextLength;
+			int start = messageHistoryBox.TextLength;
 			messageHistoryBox.AppendText(text);
 			// Length of the appended run, for example 10 characters before and 13 after gives
 			// Select(10, 3).
-			int last = checked ((int) messageHistoryBox.TextLength - (int) start);
-			messageHistoryBox.Select(start, last);
+			int length = checked (messageHistoryBox.TextLength - start);
+			messageHistoryBox.Select(start, length);
 			
 			messageHistoryBox.SelectionFont = font;
 			messageHistoryBox.SelectionColor = color;
 			
-			messageHistoryBox.Select(checked ((int) messageHistoryBox.TextLength), (int)(0));
-			messageHistoryBox.SelectionFont = (this.font);
+			messageHistoryBox.Select(messageHistoryBox.TextLength, 0);
+			messageHistoryBox.SelectionFont = this.font;
 			
 			messageHistoryBox.EndUpdate();
 		}
